@@ -40,8 +40,8 @@ namespace KNMRTSERBD
         #region atributos IAppServer
 
         /// <summary>
-        /// A CommunicationException or a TimeoutException causes one reconnect and one retry. An
-        /// exception from the retry is not caught here and reaches COM unwrapped.
+        /// A CommunicationException causes one reconnect and one retry. An exception from the retry
+        /// is not caught here and reaches COM unwrapped. A timeout is reported without a retry.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -66,12 +66,10 @@ namespace KNMRTSERBD
                 if (data == null) { return DBNull.Value; }
                 return data;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException e)
             {
-                InicializaServer();
-                Object data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (data == null) { return DBNull.Value; }
-                return data;
+                // The server may have applied the delta already, so it is not sent again.
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (System.Exception e)
             {
@@ -506,8 +504,8 @@ namespace KNMRTSERBD
         }
 
         /// <summary>
-        /// This method and the AS_ApplyUpdates and AS_GetRecords methods retry once after a
-        /// timeout. The other methods report it instead.
+        /// Only AS_GetRecords retries once after a timeout. This method, like the others, reports it
+        /// instead, and retries once only after a lost connection.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -535,15 +533,10 @@ namespace KNMRTSERBD
                 pDataOUT = dataOUT;
                 return nRetorno;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException e)
             {
-                InicializaServer();
-                Object[] data = (Object[])pDataIN;
-                Object[] dataOUT;
-                int nRetorno;
-                nRetorno = com.EjecutarSQL(data, out dataOUT, out pStError);
-                pDataOUT = dataOUT;
-                return nRetorno;
+                // The server may have run the statement already, so it is not sent again.
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
             }
             catch (System.Exception e)
             {
