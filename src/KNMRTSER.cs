@@ -17,8 +17,8 @@ namespace KNMRTSERBD
     public class KNMRTSER : IKNMRTSER, IAppServer, IDisposable
     {
         /// <summary>
-        /// Replaced wholesale by Set_Appserver, including on reconnect. The old channel is never
-        /// closed at that point, only in Dispose.
+        /// Replaced wholesale by Set_Appserver, including on reconnect. The old channel is aborted
+        /// at that point.
         /// </summary>
         ServiceReference.IKNMRTSERWCF com;
         /// <summary>
@@ -504,8 +504,8 @@ namespace KNMRTSERBD
         }
 
         /// <summary>
-        /// Only AS_GetRecords retries once after a timeout. This method, like the others, reports it
-        /// instead, and retries once only after a lost connection.
+        /// Only AS_GetRecords retries once after a timeout. This method reports it instead, and
+        /// retries once only after a lost connection.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -570,6 +570,7 @@ namespace KNMRTSERBD
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null) { ((System.ServiceModel.IClientChannel)com).Abort(); }
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNMRTSERWCF>(valueA, valueB).Channel;
         }
 
