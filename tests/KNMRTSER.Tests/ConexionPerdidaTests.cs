@@ -5,22 +5,12 @@ namespace KNMRTSERBD.Tests
 {
     public class ConexionPerdidaTests
     {
-        static KNMRTSER Conectar(Servidor servidor)
-        {
-            KNMRTSER cliente = new KNMRTSER();
-            cliente.Set_Appserver("localhost:" + servidor.Puerto, "KNMRTSERWCF");
-            object datos;
-            string error;
-            Assert.Equal(0, cliente.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
-            return cliente;
-        }
-
         [Fact]
         public void Reconecta_y_repite_el_login_solo_donde_reintenta()
         {
             using (Servidor servidor = new Servidor())
             {
-                KNMRTSER cliente = Conectar(servidor);
+                KNMRTSER cliente = KNMRTSERTests.Conectar(servidor);
                 object parametros = null;
                 object propietario = null;
                 int filas;
@@ -39,8 +29,8 @@ namespace KNMRTSERBD.Tests
         {
             using (Servidor servidor = new Servidor())
             {
-                KNMRTSER sql = Conectar(servidor);
-                KNMRTSER proveedor = Conectar(servidor);
+                KNMRTSER sql = KNMRTSERTests.Conectar(servidor);
+                KNMRTSER proveedor = KNMRTSERTests.Conectar(servidor);
                 object datos;
                 string error;
                 int errores;

@@ -13,7 +13,7 @@ namespace KNMRTSERBD.Tests
             this.servidor = servidor;
         }
 
-        KNMRTSER Conectar()
+        internal static KNMRTSER Conectar(Servidor servidor)
         {
             KNMRTSER cliente = new KNMRTSER();
             cliente.Set_Appserver("localhost:" + servidor.Puerto, "KNMRTSERWCF");
@@ -78,7 +78,7 @@ namespace KNMRTSERBD.Tests
         [Fact]
         public void Lectura_por_el_proveedor()
         {
-            using (KNMRTSER cliente = Conectar())
+            using (KNMRTSER cliente = Conectar(servidor))
             {
                 Ejecutar(cliente, "CREATE TABLE LECTURA (ID, NOMBRE)");
                 object parametros = null;
@@ -99,7 +99,7 @@ namespace KNMRTSERBD.Tests
         [Fact]
         public void Escritura_por_el_proveedor()
         {
-            using (KNMRTSER cliente = Conectar())
+            using (KNMRTSER cliente = Conectar(servidor))
             {
                 Ejecutar(cliente, "CREATE TABLE ESCRITURA (VALOR)");
                 object parametros = "a";
@@ -116,7 +116,7 @@ namespace KNMRTSERBD.Tests
         [Fact]
         public void AS_GetRecords_AS_DataRequest_y_Generic_convierten_sus_valores()
         {
-            using (KNMRTSER cliente = Conectar())
+            using (KNMRTSER cliente = Conectar(servidor))
             {
                 Ejecutar(cliente, "CREATE TABLE CONVERSION (VALOR); INSERT INTO CONVERSION VALUES ('x')");
                 object propietario = null;
@@ -140,7 +140,7 @@ namespace KNMRTSERBD.Tests
         [Fact]
         public void EjecutarSQL_devuelve_cuenta_valores_y_error()
         {
-            using (KNMRTSER cliente = Conectar())
+            using (KNMRTSER cliente = Conectar(servidor))
             {
                 Ejecutar(cliente, "CREATE TABLE CONSULTA (ID, NOMBRE); INSERT INTO CONSULTA VALUES (1, 'uno'), (2, 'dos')");
                 object datos;
@@ -156,7 +156,7 @@ namespace KNMRTSERBD.Tests
         [Fact]
         public void Generic_devuelve_sus_datos()
         {
-            using (KNMRTSER cliente = Conectar())
+            using (KNMRTSER cliente = Conectar(servidor))
             {
                 object datos;
                 Assert.Equal(2, cliente.Generic(new object[] { "a", "b" }, out datos));
@@ -167,7 +167,7 @@ namespace KNMRTSERBD.Tests
         [Fact]
         public void BuscarFechaServidor_devuelve_la_fecha()
         {
-            using (KNMRTSER cliente = Conectar())
+            using (KNMRTSER cliente = Conectar(servidor))
             {
                 Assert.InRange(cliente.BuscarFechaServidor(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
             }
@@ -176,7 +176,7 @@ namespace KNMRTSERBD.Tests
         [Fact]
         public void ActualizarSalidas_y_AsignaEmpresa_llegan_al_servidor()
         {
-            using (KNMRTSER cliente = Conectar())
+            using (KNMRTSER cliente = Conectar(servidor))
             {
                 cliente.ActualizarSalidas("NM001");
                 cliente.AsignaEmpresa(new object[] { "EMP01", "1" });
@@ -189,7 +189,7 @@ namespace KNMRTSERBD.Tests
         [Fact]
         public void BuscarPathProgramaArreglo_devuelve_una_ruta_por_programa()
         {
-            using (KNMRTSER cliente = Conectar())
+            using (KNMRTSER cliente = Conectar(servidor))
             {
                 object datos;
                 cliente.BuscarPathProgramaArreglo(new object[] { "NM001", "NM002" }, "-p", "A", "ana", out datos);
@@ -200,7 +200,7 @@ namespace KNMRTSERBD.Tests
         [Fact]
         public void GenerarRMT_devuelve_el_resultado()
         {
-            using (KNMRTSER cliente = Conectar())
+            using (KNMRTSER cliente = Conectar(servidor))
             {
                 Assert.Equal(3, cliente.GenerarRMT(new object[] { "2026", "12", "01" }));
             }
@@ -209,7 +209,7 @@ namespace KNMRTSERBD.Tests
         [Fact]
         public void Dispose_cierra_el_canal()
         {
-            KNMRTSER cliente = Conectar();
+            KNMRTSER cliente = Conectar(servidor);
             cliente.Dispose();
             Assert.Throws<COMException>(() => cliente.BuscarFechaServidor());
         }
