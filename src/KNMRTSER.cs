@@ -84,10 +84,10 @@ namespace KNMRTSERBD
         /// </summary>
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
-            if (CommandText == null) { CommandText = ""; };
+            if (CommandText == null) { CommandText = ""; }
             // After this line Params can no longer be DBNull, so the DBNull test inside the
             // object[] branch below is never true.
-            if (Params is DBNull) {Params = "";};
+            if (Params is DBNull) {Params = "";}
             Object[] data;
             Object data_retorno;
             if (Params is Object[])
