@@ -295,7 +295,6 @@ namespace KNMRTSERBD
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
             
-            Object[] data_in;
             Object[] data_out;
             int retorno=0 ;
 
@@ -305,8 +304,7 @@ namespace KNMRTSERBD
                 g_data_in = p_data_in;
                 // A DBNull or another value that is not an array lands in the general catch as
                 // COMException.
-                data_in = (Object[])p_data_in;
-                retorno = com.ProgramLogin(data_in, out data_out, out p_txtError);
+                retorno = com.ProgramLogin((Object[])p_data_in, out data_out, out p_txtError);
                 p_data_out = data_out;
                 return retorno;
             }
@@ -427,10 +425,9 @@ namespace KNMRTSERBD
         {
             try
             {
-                Object[] data = (Object[])pArrPrograma;
                 Object[] dataOUT;
 
-                com.BuscarPathProgramaArreglo(data, pStParams, pStTipUsua, pStCodUsua, out dataOUT);
+                com.BuscarPathProgramaArreglo((Object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dataOUT);
                 pDataOUT = dataOUT;
             }
             catch (System.ServiceModel.FaultException e)
@@ -455,10 +452,7 @@ namespace KNMRTSERBD
         {
             try
             {
-                int nRetorno;
-                Object[] data = (Object[])pDataIN;
-                nRetorno = com.GenerarRMT(data);
-                return nRetorno;
+                return com.GenerarRMT((Object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -482,8 +476,7 @@ namespace KNMRTSERBD
         {
             try
             {
-                Object[] data = (Object[])pDataIN;
-                com.AsignaEmpresa(data);
+                com.AsignaEmpresa((Object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -511,10 +504,9 @@ namespace KNMRTSERBD
         {
             try
             {
-                Object[] data = (Object[])pDataIN;
                 Object[] dataOUT;
                 int nRetorno;
-                nRetorno = com.EjecutarSQL(data, out dataOUT, out pStError);
+                nRetorno = com.EjecutarSQL((Object[])pDataIN, out dataOUT, out pStError);
                 pDataOUT = dataOUT;
                 return nRetorno;
             }
@@ -524,12 +516,10 @@ namespace KNMRTSERBD
             }
             catch (System.ServiceModel.CommunicationException)
             {
-                // The cast is done again because data from the try block is out of scope here.
                 InicializaServer();
-                Object[] data = (Object[])pDataIN;
                 Object[] dataOUT;
                 int nRetorno;
-                nRetorno = com.EjecutarSQL(data, out dataOUT, out pStError);
+                nRetorno = com.EjecutarSQL((Object[])pDataIN, out dataOUT, out pStError);
                 pDataOUT = dataOUT;
                 return nRetorno;
             }
